@@ -26,6 +26,15 @@ namespace BrateZo
         {
         }
 
+        // base of the server's pages; the setting RENRIREL_URL replaces it
+        private static string RenrirelUrl
+        {
+            get
+            {
+                return Environment.GetEnvironmentVariable("RENRIREL_URL") ?? "https://tickets.example/upload/";
+            }
+        }
+
         protected override void OnActivate()
         {
             this.Cursor = Cursors.Cross;
@@ -81,7 +90,7 @@ namespace BrateZo
                                 // get img file name                                
                                 string localImgFile = System.IO.Path.GetFileName(exportFile);
                                 // save img to renrirel
-                                string sServerResponse = saveFiletoRenrirel(exportFile, "https://tickets.example/upload/IntakeTemp.aspx");
+                                string sServerResponse = saveFiletoRenrirel(exportFile, RenrirelUrl + "IntakeTemp.aspx");
                                 string extImgKey = parseResponse(sServerResponse);
 
                                 // pre-process ticket for the uploaded image
@@ -176,7 +185,7 @@ namespace BrateZo
 
         private void preProcessRenrirelWebTicket(double xmin, double xmax, double ymin, double ymax, int spatRefCode, string extImg, string extKey)
         {
-            string viewerPage = "https://tickets.example/upload/Viewer.aspx";
+            string viewerPage = RenrirelUrl + "Viewer.aspx";
             string in_request = viewerPage + "?xmin=" + xmin + "&xmax=" + xmax + "&ymin=" + ymin +
                 "&ymax=" + ymax + "&sr=" + spatRefCode +
                 "&fileurl=" + Uri.EscapeDataString(extImg) + "&filekey=" + Uri.EscapeDataString(extKey) + "&op=externalTicket";
