@@ -56,6 +56,9 @@ public class AddInTests : IDisposable
         Assert.Equal(new[] { "RenriRelUploadClient: Please drag a box to use this tool." }, host.MouseDown(null));
     }
 
+    // 2 km by 1.5 km of the map: 200 by 150 of its pixels.
+    static readonly IEnvelope Box = new EnvelopeClass { XMin = 502000, YMin = 4001000, XMax = 504000, YMax = 4002500 };
+
     // A free port on this machine, as the base of the server's pages.
     static string FreeUrl()
     {
@@ -77,7 +80,7 @@ public class AddInTests : IDisposable
         string url = FreeUrl(), folder = NewFolder();
         new Server(url, folder);
         Environment.SetEnvironmentVariable("RENRIREL_URL", url);
-        host.MouseDown(new EnvelopeClass { XMin = 502000, YMin = 4001000, XMax = 504000, YMax = 4002500 });
+        host.MouseDown(Box);
         using (var image = new Bitmap(Assert.Single(Directory.GetFiles(folder, "*.png"))))
             Assert.Equal(new Size(200, 150), image.Size);
     }
@@ -101,7 +104,7 @@ public class AddInTests : IDisposable
         string url = FreeUrl();
         Environment.SetEnvironmentVariable("RENRIREL_URL", url);
         string error = Assert.Throws<WebException>(() => new WebClient().UploadData(url + "IntakeTemp.aspx", new byte[0])).Message;
-        var shown = host.MouseDown(new EnvelopeClass { XMin = 502000, YMin = 4001000, XMax = 504000, YMax = 4002500 });
+        var shown = host.MouseDown(Box);
         Assert.Equal(new[] { "RenriRelUploadClient: " + error }, shown);
     }
 }

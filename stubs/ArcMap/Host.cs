@@ -19,6 +19,8 @@ namespace ESRI.ArcGIS.Desktop.AddIns
 
     public class Host
     {
+        static readonly SpatialReferenceClass Utm15N = new SpatialReferenceClass { FactoryCode = 26915 };
+
         // One application for the whole run: a map of 10 km by 8 km in a window of 1000 by 800 pixels.
         public static readonly ApplicationClass Application = new ApplicationClass
         {
@@ -26,10 +28,10 @@ namespace ESRI.ArcGIS.Desktop.AddIns
             {
                 ActiveView = new MapClass
                 {
-                    SpatialReference = new SpatialReferenceClass { FactoryCode = 26915 },
+                    SpatialReference = Utm15N,
                     Extent = new EnvelopeClass { XMin = 500000, YMin = 4000000, XMax = 510000, YMax = 4008000 },
                     ExportFrame = new tagRECT { right = 1000, bottom = 800 },
-                    ScreenDisplay = new ScreenDisplayClass { SpatialReference = new SpatialReferenceClass { FactoryCode = 26915 }, Resolution = 96 },
+                    ScreenDisplay = new ScreenDisplayClass { SpatialReference = Utm15N, Resolution = 96 },
                 },
             },
         };
