@@ -14,6 +14,7 @@ namespace BrateZo
     using System.Text;
     using System.IO;
     using System.Xml;
+    using System.Globalization;
 
 
     /// <summary>
@@ -186,8 +187,8 @@ namespace BrateZo
         private void preProcessRenrirelWebTicket(double xmin, double xmax, double ymin, double ymax, int spatRefCode, string extImg, string extKey)
         {
             string viewerPage = RenrirelUrl + "Viewer.aspx";
-            string in_request = viewerPage + "?xmin=" + xmin + "&xmax=" + xmax + "&ymin=" + ymin +
-                "&ymax=" + ymax + "&sr=" + spatRefCode +
+            string in_request = viewerPage + "?xmin=" + xmin.ToString(CultureInfo.InvariantCulture) + "&xmax=" + xmax.ToString(CultureInfo.InvariantCulture) + "&ymin=" + ymin.ToString(CultureInfo.InvariantCulture) +
+                "&ymax=" + ymax.ToString(CultureInfo.InvariantCulture) + "&sr=" + spatRefCode +
                 "&fileurl=" + Uri.EscapeDataString(extImg) + "&filekey=" + Uri.EscapeDataString(extKey) + "&op=externalTicket";
             System.Diagnostics.Process.Start(in_request);
         }
