@@ -72,7 +72,7 @@ namespace BrateZo
                 IScreenDisplay pScreenDisplay = pActiveView.ScreenDisplay;
                 IRubberBand rubberEnvelope = new RubberEnvelopeClass();
                 IEnvelope exportExtent = rubberEnvelope.TrackNew(pScreenDisplay, null) as IEnvelope;
-                if ((exportExtent != null))
+                if (exportExtent != null)
                 {
                     if (exportExtent.IsEmpty)
                     {
@@ -99,8 +99,7 @@ namespace BrateZo
                             }
                             else
                             {
-                                Exception ex = new System.Exception("SaveImageError");
-                                throw ex;
+                                throw new System.Exception("SaveImageError");
                             }
                         }
                     }
@@ -117,7 +116,7 @@ namespace BrateZo
 
         private string ExportEnvelopeImage(IEnvelope exportExtent, IActiveView activeView)
         {
-            // calulate image size based on current view
+            // calculate image size based on current view
             int h = activeView.ExportFrame.bottom - activeView.ExportFrame.top;
             int w = activeView.ExportFrame.right - activeView.ExportFrame.left;
             double vHeight = activeView.Extent.Height;
@@ -165,8 +164,7 @@ namespace BrateZo
         public string saveFiletoRenrirel(string sFile, string uriString)
         {
             WebClient client = new WebClient();            
-            string filename = sFile;
-            byte[] response = client.UploadFile(uriString, filename);
+            byte[] response = client.UploadFile(uriString, sFile);
             return Encoding.ASCII.GetString(response);
         }
 
